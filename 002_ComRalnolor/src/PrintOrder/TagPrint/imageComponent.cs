@@ -1,0 +1,141 @@
+using System;
+using Common.Logging;
+using Com.Ralnolor.Common;
+using System.Drawing;
+
+namespace Com.Ralnolor.PrintOrder.TagPrint
+{
+    /// <summary>
+    /// Draws one image item from a data: value or an http(s) address into its box.
+    /// </summary>
+    public class ImageComponent : Component
+    {
+        private static readonly ILog LOG = LogManager.GetLogger("ic");
+
+        private static readonly string PROTOCOL_PREFIX_HTTPS = "https://";
+        private static readonly string PROTOCOL_PREFIX_HTTP = "http://";
+        private static readonly string PROTOCOL_PREFIX_DATA = "data:";
+
+        #region 重写
+
+        public override void Paint()
+        {
+            ImageStyle style = this.style as ImageStyle;
+            ImageWidget widget = this.widget as ImageWidget;
+            Image i = null;
+            // A blank url draws nothing and leaves the clip as it was.
+            if (widget.url.IsBlank())
+            {
+                LOG.WarnFormat("图片数据为空: {0}", widget.code);
+                return;
+            }
+            else if (widget.url.StartsWith(PROTOCOL_PREFIX_DATA))
+            {
+                LOG.InfoFormat("load image data: [{0}]", PROTOCOL_PREFIX_DATA);
+                using (System.IO.MemoryStream ms = new System.IO.MemoryStream(widget.url.Str2byte()))
+                {
+                    i = Image.FromStream(ms);
+                }
+            }
+            else if (widget.url.StartsWith(PROTOCOL_PREFIX_HTTPS) || widget.url.StartsWith(PROTOCOL_PREFIX_HTTP))
+            {
+                LOG.InfoFormat("load image data: [{0} {1}]", PROTOCOL_PREFIX_HTTP, PROTOCOL_PREFIX_HTTPS);
+                // Download or decode failures are logged and turn into the same "nothing drawn"
+                // path as an unknown prefix.
+                try
+                {
+                    using (System.IO.MemoryStream ms = new System.IO.MemoryStream(widget.url.httpGetByteArray(null)))
+                    {
+                        i = Image.FromStream(ms);
+                    }
+                }
+                catch (Exception e)
+                {
+                    LOG.ErrorFormat("url 加载失败 [{0}]", widget.url);
+                    LOG.Error(e.Message, e);
+                    i = null;
+                }
+            }
+            // Any other url prefix also lands here with no image.
+            if (i == null)
+            {
+                LOG.WarnFormat("图片加载失败: {0}", widget.url.Prefix());
+                return;
+            }
+            // Reset before clipping so the previous component's region does not intersect this
+            // one.
+            graphics.ResetClip();
+            RectangleF rect = new RectangleF(X, Y, Width, Height);
+            DrawBorder(rect);
+            graphics.Clip = new Region(rect);
+
+            // 从 (0,0) 开始拉取整个图片
+            RectangleF d = new RectangleF(0, 0, i.Width, i.Height);
+            // image_rect 指定原始坐标大小
+            if (style.align == 1)
+            {
+                // 拉伸, 不保宽高比
+                RectangleF ds = new RectangleF(X, Y, Width, Height);
+                graphics.DrawImage(i, ds, d, GraphicsUnit.Pixel);
+            }
+            else if (style.align == 2)
+            {
+                // 中心, Width Height 为 box 尺寸
+                RectangleF ds = new RectangleF(X, Y, Width, Height);
+                graphics.DrawImage(i, ds, d, GraphicsUnit.Pixel);
+            }
+            else
+            {
+                // 保持宽高比, 整体置左右居中(上下居中)
+                float widthRatio = (i.Width) / Width;
+                float heightRatio = (i.Height) / Height;
+                RectangleF ds;
+                if (widthRatio < heightRatio)
+                {
+                    // An image smaller than the box on both sides is drawn at its natural size and
+                    // centered, never enlarged.
+                    if (heightRatio < 1)
+                    {
+                        float offsetX = (Width - i.Width) / 2;
+                        float offsetY = (Height - i.Height) / 2;
+                        ds = new RectangleF(X + offsetX, Y + offsetY, i.Width, i.Height);
+                    }
+                    else
+                    {
+                        // For example, a 100x400 image in a 200x200 box has scale 0.5, giving 50
+                        // wide drawn at offset 75.
+                        float heightScale = Height / i.Height;
+                        float scaleWidth = i.Width * heightScale;
+                        float offsetX = (Width - scaleWidth) / 2;
+                        ds = new RectangleF(X + offsetX, Y, scaleWidth, Height);
+                    }
+                }
+                else
+                {
+                    if (widthRatio < 1)
+                    {
+                        float offsetX = (Width - i.Width) / 2;
+                        float offsetY = (Height - i.Height) / 2;
+                        ds = new RectangleF(X + offsetX, Y + offsetY, i.Width, i.Height);
+                    }
+                    else
+                    {
+                        // For example, a 400x100 image in a 200x200 box has scale 0.5, giving 50
+                        // high at vertical offset 75.
+                        float widthScale = Width / i.Width;
+                        float scaleHeight = i.Height * widthScale;
+                        float offsetY = (Height - scaleHeight) / 2;
+                        ds = new RectangleF(X, Y + offsetY, Width, scaleHeight);
+                    }
+                }
+                graphics.DrawImage(i, ds, d, GraphicsUnit.Pixel);
+            }
+        }
+
+        public void DrawBorder(RectangleF rect)
+        {
+        }
+
+        #endregion 
+    }
+}

@@ -1,0 +1,16 @@
+namespace Com.Ralnolor.PrintOrder.zalvelin {
+    /// <summary>
+    /// A console command dispatched by name. A positive Exec result keeps the loop running.
+    /// </summary>
+    public interface ICmd {
+        /// <summary>
+        /// 返回值大于0 继续执行
+        /// </summary>
+        int Exec(ExecContext cxt);
+        string Help(ExecContext cxt);
+        /// <summary>
+        /// 支持简写 [a|add]
+        /// </summary>
+        string[] GetName();
+    }
+}
