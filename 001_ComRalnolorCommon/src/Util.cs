@@ -10,7 +10,7 @@ using System.Net;
 
 namespace Com.Ralnolor.Common
 {
-    public abstract class Util
+    public static class Util
     {
         private static readonly RNGCryptoServiceProvider RNG = new RNGCryptoServiceProvider();
 
@@ -104,7 +104,7 @@ namespace Com.Ralnolor.Common
          * @param input
          * @return boolean
          */
-        public static bool isBlank(String input)
+        public static bool isBlank(this String input)
         {
             // trim never returns null, so only the length test decides the result.
             input = trim(input);
@@ -239,7 +239,7 @@ namespace Com.Ralnolor.Common
             }            
         }
 
-        public static byte[] httpGetByteArray(string url, String upgradeVersion)
+        public static byte[] httpGetByteArray(this string url, String upgradeVersion)
         {
             var request = WebRequest.Create(url);
             request.Method = "GET";
@@ -265,6 +265,77 @@ namespace Com.Ralnolor.Common
             }
         }
     
+        /// <summary>
+        /// Creates a request with the given method and the same two version headers as httpGet.
+        /// </summary>
+        public static HttpWebRequest CreateHttpClient(String url, String upgradeVersion, String method)
+        {
+            var request = (HttpWebRequest)WebRequest.Create(url);
+            request.Method = method;
+            request.Headers.Add("Ralnolor-Upgrade-Version", upgradeVersion);
+            request.Headers.Add("Ralnolor-Version", upgradeVersion);
+            return request;
+        }
+
+        /// <summary>
+        /// 按 dpi 换算: value * newDpi / srcDpi, for example 100 at 96 to 300 DPI gives 312.5.
+        /// </summary>
+        public static float P2p(this float value, float srcDpi, float newDpi)
+        {
+            return value * newDpi / srcDpi;
+        }
+
+        /// <summary>
+        /// Hands each item of list to action together with one dictionary, which it fills, and
+        /// returns that dictionary. A null list gives an empty dictionary.
+        /// </summary>
+        public static IDictionary<K, V> Map<T, K, V>(IEnumerable<T> list, Action<T, IDictionary<K, V>> action)
+        {
+            IDictionary<K, V> dict = new Dictionary<K, V>();
+            if (null != list)
+            {
+                foreach (T item in list)
+                {
+                    action(item, dict);
+                }
+            }
+            return dict;
+        }
+
+        /// <summary>
+        /// The bytes of a data url's base64 payload, the part after the first comma, for example
+        /// "data:image/png;base64,iVBO...".
+        /// </summary>
+        public static byte[] Str2byte(this String dataUrl)
+        {
+            return Convert.FromBase64String(dataUrl.Substring(dataUrl.IndexOf(',') + 1));
+        }
+
+        /// <summary>
+        /// 日志用的简短前缀: at most the first 64 characters, followed by "..." when cut.
+        /// </summary>
+        public static String Prefix(this String url)
+        {
+            String text = trim(url);
+            return text.Length <= 64 ? text : text.Substring(0, 64) + "...";
+        }
+
+        /// <summary>
+        /// Deletes a file, or a directory, with its contents only when recursive. A path that does
+        /// not exist is left alone.
+        /// </summary>
+        public static void DeleteFileOrDirectory(String path, bool recursive)
+        {
+            if (File.Exists(path))
+            {
+                File.Delete(path);
+            }
+            else if (Directory.Exists(path))
+            {
+                Directory.Delete(path, recursive);
+            }
+        }
+
         public static String md5(byte[] data)
         {
             MD5CryptoServiceProvider provider = new MD5CryptoServiceProvider();

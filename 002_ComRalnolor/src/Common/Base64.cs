@@ -52,11 +52,11 @@ namespace Com.Ralnolor.Common {
                     int inputOffset = 0;
                     int outputOffsetBlockSize = transform.InputBlockSize;
                     // The decoder takes one input byte per block and buffers characters until it
-                    // has 4. Invalid Base64 throws FormatException.
+                    // has 4, so a block gives 0 or 3 bytes. Invalid Base64 throws FormatException.
                     while (inputBytes.Length - inputOffset > outputOffsetBlockSize) {
-                        transform.TransformBlock(inputBytes, inputOffset, inputBytes.Length - inputOffset, outputBytes, 0);
+                        int count = transform.TransformBlock(inputBytes, inputOffset, transform.InputBlockSize, outputBytes, 0);
                         inputOffset += transform.InputBlockSize;
-                        ms.Write(outputBytes, 0, transform.OutputBlockSize);
+                        ms.Write(outputBytes, 0, count);
                     }
                     outputBytes = transform.TransformFinalBlock(inputBytes, inputOffset, inputBytes.Length - inputOffset);
                     ms.Write(outputBytes, 0, outputBytes.Length);

@@ -109,12 +109,14 @@ namespace Com.Ralnolor.Common {
                 sc_handle = AdvAPI.OpenSCManager(null, null, AdvAPI.SC_MANAGER_ALL_ACCESS);
                 LOG.Info(String.Format("OpenSCManager: {0}", sc_handle.ToString()));
 
-                // On failure CreateService returns zero. The description call then receives a zero
-                // handle, and the method still returns true, so callers cannot tell whether
-                // creation worked.
+                // On failure, for example when the name exists, CreateService returns zero and no
+                // description is set.
                 sv_handle = AdvAPI.CreateService(sc_handle, serviceName, serviceName, AdvAPI.SC_MANAGER_ALL_ACCESS, AdvAPI.SERVICE_WIN32_OWN_PROCESS,
                     AdvAPI.SERVICE_AUTO_START, AdvAPI.SERVICE_ERROR_NORMAL, servicePath);
                 LOG.Info(String.Format("CreateService: {0} {1}", sv_handle.ToString(), serviceName));
+                if (sv_handle == IntPtr.Zero) {
+                    return false;
+                }
                 var code = AdvAPI.ChangeServiceConfig2Descriptiona(sv_handle, desc);
                 LOG.Info(String.Format("ChangeServiceConfig2Descriptiona: {0} {1} {2} {3}", sv_handle.ToString(),serviceName,desc, code));
 

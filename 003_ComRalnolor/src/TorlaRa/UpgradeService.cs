@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using Common.Logging;
+using Com.Ralnolor.Common;
 using Com.Ralnolor.PrintOrder.zalvelin;
 using Path = System.IO.Path;
 
@@ -65,7 +66,7 @@ namespace Com.Ralnolor.TorlaRa
             //2.获得文件信息，判断是否有新的文件需要下载
             LOG.InfoFormat("2.获取更新信息 {0}", assemblyVersion);
             string targetUpgradeUrl = config[Constant.TARGET_UPGRADE_URL_KEY];
-            string targetFileName = string.Format("{0}/{1}", Util.GetCurrentPath(), config[Constant.TARGET_FILE_NAME_KEY]);
+            string targetFileName = string.Format("{0}/{1}", Util.getCurrentPath(), config[Constant.TARGET_FILE_NAME_KEY]);
             string targetServiceName = config[Constant.TARGET_SERVICE_NAME_KEY];
 
             string text = Util.httpGet(targetUpgradeUrl, assemblyVersion);
@@ -91,8 +92,8 @@ namespace Com.Ralnolor.TorlaRa
 
             LOG.InfoFormat("5.准备环境");
             //3.准备临时目录环境
-            string tempPath = string.Format("{0}/{1}", Util.GetCurrentPath(), "_TEMP");
-            string bakPath = string.Format("{0}/{1}", Util.GetCurrentPath(), "_BAK");
+            string tempPath = string.Format("{0}/{1}", Util.getCurrentPath(), "_TEMP");
+            string bakPath = string.Format("{0}/{1}", Util.getCurrentPath(), "_BAK");
 
             if (File.Exists(tempPath))
                 File.Delete(tempPath);
@@ -156,7 +157,7 @@ namespace Com.Ralnolor.TorlaRa
             {
                 string srcFileName = string.Format("{0}/{1}", tempPath, item.Name);
                 string backFileName = string.Format("{0}/{1}", bakPath, item.Name);
-                string destName = string.Format("{0}/{1}", Util.GetCurrentPath(), string.IsNullOrEmpty (item.DestFile) ? item.Name : item.DestFile);
+                string destName = string.Format("{0}/{1}", Util.getCurrentPath(), string.IsNullOrEmpty (item.DestFile) ? item.Name : item.DestFile);
                 try
                 {
                     if (File.Exists(destName))

@@ -25,7 +25,7 @@ namespace Com.Ralnolor.PrintOrder.TagPrint {
         }
         /* 绘制标带 */
         public override void Paint() {
-            if(this.tag != null && Com.Ralnolor.Common.Util.IsNotEmpty(tag.widgets)) {
+            if(this.tag != null && Com.Ralnolor.Common.Util.isNotEmpty(tag.widgets)) {
                 tag.widgets.ForEach(delegate(Widget o) {
                     // Clears the previous widget's clip region so it cannot hide this widget.
                     graphics.ResetClip();

@@ -30,11 +30,11 @@ namespace Com.Ralnolor.PrintOrder.TagPrint {
                     dic[code] = obj;
                 }
             });
-            if(Com.Ralnolor.Common.Util.IsNotEmpty(printMsg.tags)) {
+            if(Com.Ralnolor.Common.Util.isNotEmpty(printMsg.tags)) {
                 printMsg.tags.ForEach(delegate(Tag o){
-                    if(Com.Ralnolor.Common.Util.IsEmpty(o.widgets)) return;
+                    if(Com.Ralnolor.Common.Util.isEmpty(o.widgets)) return;
                     o.widgets.ForEach(delegate(Widget a){
-                        if(Com.Ralnolor.Common.Util.IsNotBlank(a.styleName)) {
+                        if(Com.Ralnolor.Common.Util.isNotBlank(a.styleName)) {
                             if(dict.ContainsKey(a.styleName)) {
                                 a.style = dict[a.styleName];
                             } else {

@@ -24,7 +24,7 @@ namespace Com.Ralnolor.PrintOrder.TagPrint
             ImageWidget widget = this.widget as ImageWidget;
             Image i = null;
             // A blank url draws nothing and leaves the clip as it was.
-            if (widget.url.IsBlank())
+            if (widget.url.isBlank())
             {
                 LOG.WarnFormat("图片数据为空: {0}", widget.code);
                 return;

@@ -104,7 +104,7 @@ namespace Com.Ralnolor.PrintOrder.zalvelin {
             
             shellctx = new ShellContext(cmds, env);
 
-            shellctx.AddVar(PWD, Com.Ralnolor.Common.Util.GetCurrentPath());
+            shellctx.AddVar(PWD, Com.Ralnolor.Common.Util.getCurrentPath());
             shellctx.AddVar(CHARSET, "utf-8");
         }
         public static void PrintPrefix(ZALVELIN sh, TextWriter stdOut) {
@@ -187,10 +187,7 @@ namespace Com.Ralnolor.PrintOrder.zalvelin {
                 stdOut.Write(bytes, 0, bytes.Length);
                 return ERR;
             }
-            IList<string> args = new List<string>();
-            ShUtil.Each(tokens, delegate(Token t) {
-                args.Add(t.Text);
-            });
+            IList<string> args = ParseToken(tokens);
             string name = args[0];
             if(!shellctx.Cmds.ContainsKey(name)) {
                 string info = string.Format("{0}不存在", name);
@@ -224,8 +221,15 @@ namespace Com.Ralnolor.PrintOrder.zalvelin {
             }
         }
 
+        /// <summary>
+        /// The command's arguments: each token's text split on spaces, so "help -a" gives "help",
+        /// "-a". A special such as "|" stays one argument.
+        /// </summary>
         public string[] ParseToken(Token[] tokens) {
             List<string> args = new List<string>();
+            ShUtil.Each(tokens, delegate(Token t) {
+                args.AddRange(t.Text.Split(new char[]{ShUtil.SPACE}, StringSplitOptions.RemoveEmptyEntries));
+            });
             return args.ToArray();
         }
     }
