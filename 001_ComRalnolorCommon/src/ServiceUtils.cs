@@ -163,14 +163,14 @@ namespace Com.Ralnolor.Common
 
             try
             {
-                // The handlers are attached but BeginOutputReadLine and BeginErrorReadLine are
-                // never called, and EnableRaisingEvents is not set. So the output and Exited
-                // handlers do not fire here.
                 using (System.Diagnostics.Process p = System.Diagnostics.Process.Start(info))
                 {
                     p.OutputDataReceived += new System.Diagnostics.DataReceivedEventHandler(p_OutputDataReceived);
                     p.ErrorDataReceived += new System.Diagnostics.DataReceivedEventHandler(p_OutputDataReceived);
                     p.Exited += new EventHandler(p_Exited);
+                    p.EnableRaisingEvents = true;
+                    p.BeginOutputReadLine();
+                    p.BeginErrorReadLine();
                     p.WaitForExit();
                     int exitCode = p.ExitCode;
                     p.Close();

@@ -1,17 +1,23 @@
+extern alias ComRalnolorCommon;
+using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
 using Com.Ralnolor.Common;
 using Com.Ralnolor.PrintOrder.zalvelin;
+using Common.Logging;
+using Common.Logging.Simple;
 using Xunit;
 using Base64 = Com.Ralnolor.Common.Base64;
 
 namespace Com.Ralnolor.Tests
 {
     /// <summary>
-    /// The rules the shell and the upgrade rest on: tokenizing, paths, Util and Base64.
+    /// The rules the shell and the upgrade rest on: tokenizing, paths, Util, Base64 and
+    /// ComRalnolorCommon's ServiceUtils.
     /// </summary>
     public class RuleTests
     {
@@ -94,6 +100,24 @@ namespace Com.Ralnolor.Tests
                 Assert.Equal(bytes, Base64.Base64Decode(encoded));
             }
             Assert.Equal("你好 a", Base64.Base64Decode(Base64.Base64Encode("你好 a")));
+        }
+
+        [Fact]
+        public void InstallServiceLogsInstallUtilsOutputAndFailsOnItsExitCode()
+        {
+            // Mono's installutil.exe, under the name the code runs, found through PATH.
+            string bin = Shell.TempDir();
+            string installUtil = Path.Combine(Path.GetDirectoryName(typeof(object).Assembly.Location), "installutil.exe");
+            Process.Start("ln", "-s " + installUtil + " " + Path.Combine(bin, "InstallUtil.exe")).WaitForExit();
+            Environment.SetEnvironmentVariable("PATH", bin + ":" + Environment.GetEnvironmentVariable("PATH"));
+            CapturingLoggerFactoryAdapter log = (CapturingLoggerFactoryAdapter)LogManager.Adapter;
+            log.Clear();
+
+            Assert.False(ComRalnolorCommon::Com.Ralnolor.Common.ServiceUtils.InstallService(typeof(ZALVELIN).Assembly.Location));
+            string[] lines = log.LoggerEvents.Where(e => e.Source.Name == "Com.Ralnolor.Common.ServiceUtils")
+                .Select(e => e.RenderedMessage).ToArray();
+            Assert.Contains(lines, line => line.Contains("installutil"));
+            Assert.Equal("exitCode: 1 == 0", lines.Last());
         }
     }
 }

@@ -62,9 +62,7 @@ namespace Com.Ralnolor.Common {
 
             BitMatrix resMatrix = new BitMatrix(resWidth, resHeight);
             for (int i = 0; i < resWidth; i++) {
-                // The inner loop is bounded by resWidth, not resHeight; this matches only because
-                // a QR symbol is square.
-                for (int j = 0; j < resWidth; j++) {
+                for (int j = 0; j < resHeight; j++) {
                     if (bitMatrix[i + rec[0], j + rec[1]]) {
                         resMatrix[i, j] = true;
                     }

@@ -116,8 +116,7 @@ namespace Com.Ralnolor.Common {
                     }
                 }
             });
-            // This overwrites the appender name set above; the thread itself gets no name.
-            Name = "push log";
+            sendThread.Name = "push log";
             // A background thread does not keep the process alive, so events still queued at exit
             // are lost.
             sendThread.IsBackground = true;
