@@ -20,7 +20,8 @@ namespace Com.Ralnolor.Stubs
         }
 
         /// <summary>
-        /// Serves on a background thread until the returned listener is stopped.
+        /// Serves on a background thread until the returned listener is stopped or closed (Mono's
+        /// HttpListener still reports IsListening once closed, and then throws ObjectDisposedException).
         /// </summary>
         public static HttpListener Start(int port, string folder, TextWriter output)
         {
@@ -34,6 +35,10 @@ namespace Com.Ralnolor.Stubs
                     try
                     {
                         Handle(listener.GetContext(), folder, output);
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                        break;
                     }
                     catch (Exception e)
                     {
