@@ -1,9 +1,11 @@
-/* Stand-in for the Windows Service Control Manager (advapi32.dll, and kernel32's GetLastError)
- * under Mono: the entry points that Common/ServiceUtils.cs reaches through Common/AdvAPI.cs.
+/* Stand-in for the Windows Service Control Manager (advapi32.dll) under Mono: the entry points
+ * that Common/ServiceUtils.cs reaches through Common/AdvAPI.cs. A failing call leaves its Windows
+ * error code in errno, which Mono keeps for Marshal.GetLastWin32Error.
  * Services (name, state, binary path, description) live in a text file, $SCM_STUB_FILE or else
  * /tmp/scm-stub-services.txt, so that separate runs see the same services. It starts no process:
  * starting a service only marks it running. */
 #define _GNU_SOURCE
+#include <errno.h>
 #include <iconv.h>
 #include <stdint.h>
 #include <stdio.h>
@@ -29,7 +31,7 @@ typedef struct { char name[256]; int state; char path[FIELD]; char desc[FIELD]; 
 /* A manager handle has an empty name; a service handle holds the service's name. */
 typedef struct { char name[256]; } handle;
 
-static int last_error;
+#define last_error errno
 static service services[MAX_SERVICES];
 static int count;
 
@@ -181,8 +183,4 @@ int ChangeServiceConfig2(void *h, uint32_t level, void *info) {
     }
     save();
     return 1;
-}
-
-int GetLastError(void) {
-    return last_error;
 }

@@ -133,6 +133,14 @@ namespace Com.Ralnolor.Tests
         }
 
         [Fact]
+        public void ExecGivesErrWhenALineFails()
+        {
+            Assert.Equal(ZALVELIN.OK, sh.Exec(new[] { "pwd", "version" }));
+            Assert.Equal(ZALVELIN.ERR, sh.Exec(new[] { "cd nosuch", "pwd" }));
+            Assert.Equal(ZALVELIN.ERR, ZALVELIN.ExecCmd(new[] { "nosuch" }));
+        }
+
+        [Fact]
         public void ServiceCommandsKeepServicesOnTheServiceControlManager()
         {
             string name = "demo" + Guid.NewGuid().ToString("N");

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Com.Ralnolor.Common;
 using Com.Ralnolor.PrintOrder.zalvelin;
@@ -60,7 +61,7 @@ namespace Com.Ralnolor.Tests
             return File.Exists(Path.Combine(home, name)) || Directory.Exists(Path.Combine(home, name));
         }
 
-        private void Tick(string currentVersion, string checkcode)
+        private void Tick(string currentVersion, string checkcode, string destFile = "up2dest.txt")
         {
             Version version = new Version
             {
@@ -70,7 +71,7 @@ namespace Com.Ralnolor.Tests
                 FileList = new List<Item>
                 {
                     new Item { Name = "up1.txt", Url = url + "up1.txt", Checkcode = checkcode },
-                    new Item { Name = "up2.txt", Url = url + "up2.txt", Checkcode = Util.md5(Encoding.UTF8.GetBytes("new 2")), DestFile = "up2dest.txt" }
+                    new Item { Name = "up2.txt", Url = url + "up2.txt", Checkcode = Util.md5(Encoding.UTF8.GetBytes("new 2")), DestFile = destFile }
                 }
             };
             File.WriteAllText(Path.Combine(served, "version.json"), JsonConvert.SerializeObject(version));
@@ -107,6 +108,15 @@ namespace Com.Ralnolor.Tests
         }
 
         [Fact]
+        public void AFileThatCannotBeReplacedPutsBackTheOldOnesAndEndsTheUpgrade()
+        {
+            Tick("1.0.1", Util.md5(Encoding.UTF8.GetBytes("new 1")), "missing/up2dest.txt");
+            Assert.Equal("old", Read("up1.txt"));
+            Assert.True(Exists("before_up"));
+            Assert.False(Exists("_BAK/up1.txt") || Exists("_TEMP") || Exists("after_up"));
+        }
+
+        [Fact]
         public void HttpAppenderPostsTheFormattedEventWithClientIdAndSequence()
         {
             StringWriter posted = new StringWriter();
@@ -127,7 +137,9 @@ namespace Com.Ralnolor.Tests
                         text = posted.ToString();
                     }
                 }
-                Assert.Matches(@"^\[client-7\] \[2\] \[\d\d-\d\d \d\d:\d\d:\d\d\.\d{3}\] \[.+\] \[INFO\] \[upgrade\(.*\)\] hello log\r?\n$", text);
+                // The thread is the caller's, not the sender's.
+                string thread = Regex.Escape(Thread.CurrentThread.Name ?? Thread.CurrentThread.ManagedThreadId.ToString());
+                Assert.Matches(@"^\[client-7\] \[2\] \[\d\d-\d\d \d\d:\d\d:\d\d\.\d{3}\] \[" + thread + @"\] \[INFO\] \[upgrade\(.*\)\] hello log\r?\n$", text);
             }
             finally
             {

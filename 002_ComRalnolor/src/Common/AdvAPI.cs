@@ -185,8 +185,13 @@ namespace Com.Ralnolor.Common {
         [DllImport("advapi32.dll", EntryPoint = "DeleteService")]
         public static extern Int32 DeleteService(IntPtr hService);
 
-        [DllImport("kernel32.dll", EntryPoint = "GetLastError")]
-        public static extern Int32 GetLastError();
+        /// <summary>
+        /// The error of the last call declared with SetLastError, as the runtime kept it right
+        /// after that call; a direct GetLastError call can see a value the runtime overwrote.
+        /// </summary>
+        public static Int32 GetLastError() {
+            return Marshal.GetLastWin32Error();
+        }
 
         /// <summary>
         /// 让系统不休眠

@@ -112,7 +112,7 @@ namespace Com.Ralnolor.Common {
                     } catch (Exception e) {
                         // Errors go to the console, not through log4net, so a failed send cannot
                         // queue another log event and feed back into this loop.
-                        Console.WriteLine(e.Message, e);
+                        Console.WriteLine(e.Message);
                     }
                 }
             });
@@ -125,9 +125,11 @@ namespace Com.Ralnolor.Common {
 
         protected override void Append(LoggingEvent log) {
             // The seq and client id are stamped here, on the caller's thread, so they reflect the
-            // order and state at log time rather than at send time.
+            // order and state at log time rather than at send time; so are the message, thread
+            // name and caller location that the pattern prints.
             log.Properties[SeqConvert.LOG_SEQ] = Interlocked.Increment(ref log_seq);
             log.Properties[ClientIdConvert.CLIENT_ID] = client_id;
+            log.Fix = FixFlags.Partial | FixFlags.LocationInfo;
 
             queue.Enqueue(log);
             lock (lk) {
@@ -165,8 +167,16 @@ namespace Com.Ralnolor.Common {
                 st.Flush();
             }
             // The response must be fetched and disposed to complete the request and release the
-            // connection; its body is ignored.
-            using (var resp = request.GetResponse()) {
+            // connection; its body is ignored. An error status throws with the response attached,
+            // which is closed too.
+            try {
+                using (var resp = request.GetResponse()) {
+                }
+            } catch (System.Net.WebException e) {
+                if (e.Response != null) {
+                    e.Response.Close();
+                }
+                throw;
             }
         }
 

@@ -26,9 +26,7 @@ namespace Com.Ralnolor.Common {
                 LOG.Info(String.Format("OpenService: {0}", sv_handle.ToString()));
 
                 if (sv_handle == IntPtr.Zero) {
-                    // OpenService is declared with SetLastError, so Marshal.GetLastWin32Error
-                    // would return its error reliably; a direct GetLastError call can see a value
-                    // overwritten by the runtime.
+                    // OpenService is declared with SetLastError, so this is its error.
                     Int32 code = AdvAPI.GetLastError();
                     LOG.Info(String.Format("error: {0}", code));
                     return false;

@@ -9,7 +9,7 @@ namespace Com.Ralnolor.PrintOrder
     /// </summary>
     [UnmanagedFunctionPointer(CallingConvention.StdCall, CharSet = CharSet.Unicode)]
     public delegate IntPtr _CreateFile(
-        [MarshalAs(UnmanagedType.LPTStr)] IntPtr lpFileName, 
+        [MarshalAs(UnmanagedType.LPTStr)] String lpFileName, 
         uint dwDesiredAccess, 
         uint dwShareMode, 
         IntPtr lpSecurityAttributes, 

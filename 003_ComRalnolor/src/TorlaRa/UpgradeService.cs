@@ -152,6 +152,7 @@ namespace Com.Ralnolor.TorlaRa
 
             //8.复制文件
             LOG.InfoFormat("8.复制文件");
+            bool replaced = true;
 
             foreach (Item item in version.FileList)
             {
@@ -169,6 +170,8 @@ namespace Com.Ralnolor.TorlaRa
                 catch (Exception e)
                 {
                     LOG.Error(e.Message, e);
+                    replaced = false;
+                    break;
                 }
 
                 try
@@ -184,6 +187,31 @@ namespace Com.Ralnolor.TorlaRa
                 catch (Exception e)
                 {
                     LOG.Error(e.Message, e);
+                    replaced = false;
+                    break;
+                }
+            }
+
+            //8.复制失败, 从备份恢复: 删除已放入的新文件, 把备份移回原处
+            if (!replaced)
+            {
+                LOG.Error("8.复制文件失败, 从备份恢复");
+                foreach (Item item in version.FileList)
+                {
+                    string srcFileName = string.Format("{0}/{1}", tempPath, item.Name);
+                    string backFileName = string.Format("{0}/{1}", bakPath, item.Name);
+                    string destName = string.Format("{0}/{1}", Util.getCurrentPath(), string.IsNullOrEmpty (item.DestFile) ? item.Name : item.DestFile);
+                    try
+                    {
+                        if (!File.Exists(srcFileName) && File.Exists(destName))
+                            File.Delete(destName);
+                        if (File.Exists(backFileName))
+                            File.Move(backFileName, destName);
+                    }
+                    catch (Exception e)
+                    {
+                        LOG.Error(e.Message, e);
+                    }
                 }
             }
 
@@ -205,6 +233,12 @@ namespace Com.Ralnolor.TorlaRa
 
             //删除临时文件
             Util.DeleteFileOrDirectory(tempPath, true);
+
+            if (!replaced)
+            {
+                LOG.Error("10.更新失败, 已恢复原来的文件");
+                return;
+            }
 
             RunScript(version.AfterScript);
 

@@ -25,10 +25,16 @@ namespace Com.Ralnolor.PrintOrder.TagPrint {
                 // font.
                 Font font = new Font(fontCollection.Families[0], fontSize, FontStyle.Bold, GraphicsUnit.Pixel); 
                 image = Com.Ralnolor.Common.BarcodeUtil.CreateBarcode(w.text, font, (int)Width, (int)Height);
+                font.Dispose();
             } else if("2".Equals(w.barcode)) { // 二维码
                 image = Com.Ralnolor.Common.BarcodeUtil.CreateBarcode(w.text, (int)Width, (int)Height);
             } else {
                 LOG.InfoFormat("不支持的区域类型: {0}", w.barcode);
+                return;
+            }
+            // CreateBarcode gives null for content it cannot encode; nothing is drawn then.
+            if(image == null) {
+                LOG.InfoFormat("条码生成失败: {0}", w.text);
                 return;
             }
             LOG.InfoFormat("image size: {0} {1} area size: {2} {3} point: {4} {5}", image.Width, image.Height, this.Width, this.Height, X, Y);
@@ -37,9 +43,10 @@ namespace Com.Ralnolor.PrintOrder.TagPrint {
             DrawBorder(fillRect);
             // Clipping keeps the image inside its area. The image is stretched to fill the area
             // without keeping its aspect ratio.
-            graphics.Clip = new Region(fillRect);
+            graphics.SetClip(fillRect);
             RectangleF srcRect = new RectangleF(0, 0, image.Width, image.Height);
             graphics.DrawImage(image, fillRect, srcRect, GraphicsUnit.Pixel);
+            image.Dispose();
         }
         public void DrawBorder(RectangleF rect) {
 

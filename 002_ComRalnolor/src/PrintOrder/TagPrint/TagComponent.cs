@@ -29,6 +29,11 @@ namespace Com.Ralnolor.PrintOrder.TagPrint {
                 tag.widgets.ForEach(delegate(Widget o) {
                     // Clears the previous widget's clip region so it cannot hide this widget.
                     graphics.ResetClip();
+                    // A widget whose style was not resolved has no box and is skipped.
+                    if(o.style == null) {
+                        LOG.InfoFormat("{0} 没有对应的样式", o.code);
+                        return;
+                    }
                     Component component = null;
                     if(o is TextWidget) {
                         component = new TextComponent ();

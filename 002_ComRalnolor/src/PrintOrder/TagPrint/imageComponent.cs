@@ -23,6 +23,9 @@ namespace Com.Ralnolor.PrintOrder.TagPrint
             ImageStyle style = this.style as ImageStyle;
             ImageWidget widget = this.widget as ImageWidget;
             Image i = null;
+            // GDI+ reads the image from its stream while drawing, so the stream stays open until
+            // the image is drawn.
+            System.IO.MemoryStream ms = null;
             // A blank url draws nothing and leaves the clip as it was.
             if (widget.url.isBlank())
             {
@@ -32,10 +35,8 @@ namespace Com.Ralnolor.PrintOrder.TagPrint
             else if (widget.url.StartsWith(PROTOCOL_PREFIX_DATA))
             {
                 LOG.InfoFormat("load image data: [{0}]", PROTOCOL_PREFIX_DATA);
-                using (System.IO.MemoryStream ms = new System.IO.MemoryStream(widget.url.Str2byte()))
-                {
-                    i = Image.FromStream(ms);
-                }
+                ms = new System.IO.MemoryStream(widget.url.Str2byte());
+                i = Image.FromStream(ms);
             }
             else if (widget.url.StartsWith(PROTOCOL_PREFIX_HTTPS) || widget.url.StartsWith(PROTOCOL_PREFIX_HTTP))
             {
@@ -44,10 +45,8 @@ namespace Com.Ralnolor.PrintOrder.TagPrint
                 // path as an unknown prefix.
                 try
                 {
-                    using (System.IO.MemoryStream ms = new System.IO.MemoryStream(widget.url.httpGetByteArray(null)))
-                    {
-                        i = Image.FromStream(ms);
-                    }
+                    ms = new System.IO.MemoryStream(widget.url.httpGetByteArray(null));
+                    i = Image.FromStream(ms);
                 }
                 catch (Exception e)
                 {
@@ -67,21 +66,22 @@ namespace Com.Ralnolor.PrintOrder.TagPrint
             graphics.ResetClip();
             RectangleF rect = new RectangleF(X, Y, Width, Height);
             DrawBorder(rect);
-            graphics.Clip = new Region(rect);
+            graphics.SetClip(rect);
 
             // 从 (0,0) 开始拉取整个图片
             RectangleF d = new RectangleF(0, 0, i.Width, i.Height);
             // image_rect 指定原始坐标大小
-            if (style.align == 1)
+            // A style of another type has no align and keeps the aspect ratio.
+            if (style != null && style.align == 1)
             {
                 // 拉伸, 不保宽高比
                 RectangleF ds = new RectangleF(X, Y, Width, Height);
                 graphics.DrawImage(i, ds, d, GraphicsUnit.Pixel);
             }
-            else if (style.align == 2)
+            else if (style != null && style.align == 2)
             {
-                // 中心, Width Height 为 box 尺寸
-                RectangleF ds = new RectangleF(X, Y, Width, Height);
+                // 中心, 原始尺寸, 超出 box 的部分被裁掉
+                RectangleF ds = new RectangleF(X + (Width - i.Width) / 2, Y + (Height - i.Height) / 2, i.Width, i.Height);
                 graphics.DrawImage(i, ds, d, GraphicsUnit.Pixel);
             }
             else
@@ -130,6 +130,8 @@ namespace Com.Ralnolor.PrintOrder.TagPrint
                 }
                 graphics.DrawImage(i, ds, d, GraphicsUnit.Pixel);
             }
+            i.Dispose();
+            ms.Dispose();
         }
 
         public void DrawBorder(RectangleF rect)

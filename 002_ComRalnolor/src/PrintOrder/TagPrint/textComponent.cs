@@ -47,7 +47,7 @@ namespace Com.Ralnolor.PrintOrder.TagPrint
             DrawBorder(rect);
             // Clipping to the box cuts off text that is wider or taller than the box instead of
             // letting it spill over.
-            graphics.Clip = new Region(rect);
+            graphics.SetClip(rect);
             SizeF textSize = graphics.MeasureString(w.text, font);
 
             // 左右对齐
@@ -92,7 +92,11 @@ namespace Com.Ralnolor.PrintOrder.TagPrint
                 texty = 0; // top point as default
                 LOG.InfoFormat("上下居中使用默认值:[0] [{0} {1}]", w.code, s.textAlign);
             }
-            graphics.DrawString(w.text, font, new SolidBrush(Color.Black) , X + textx, Y + texty);
+            using (SolidBrush brush = new SolidBrush(Color.Black))
+            {
+                graphics.DrawString(w.text, font, brush, X + textx, Y + texty);
+            }
+            font.Dispose();
         }
 
         public void DrawBorder(RectangleF rect)

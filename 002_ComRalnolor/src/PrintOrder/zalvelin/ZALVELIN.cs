@@ -147,12 +147,14 @@ namespace Com.Ralnolor.PrintOrder.zalvelin {
 
         /**
          * 执行命令
+         * 全部成功时返回 OK, 否则返回最后一个失败的命令的结果
          */
         public int Exec(String[] args) {
             if(args == null || args.Length == 0) {
                 // 没有命令
                 return OK;
             }
+            int code = OK;
             for (int i = 0; i < args.Length; i++) {
                 string arg = args[i];
                 if (string.IsNullOrWhiteSpace(arg)) {
@@ -165,6 +167,9 @@ namespace Com.Ralnolor.PrintOrder.zalvelin {
                 using (MemoryStream stdOut = new MemoryStream()) {
                     using (MemoryStream stdErr = new MemoryStream()) {
                         int i1 = Exec(cmdLine, encoding, stdOut, stdErr);
+                        if (i1 != OK) {
+                            code = i1;
+                        }
                         string _stdOut = encoding.GetString(stdOut.ToArray());
                         string _stdErr = encoding.GetString(stdErr.ToArray());
                         if (!string.IsNullOrEmpty(_stdOut)) {
@@ -176,7 +181,7 @@ namespace Com.Ralnolor.PrintOrder.zalvelin {
                     }
                 }
             }
-            return OK;
+            return code;
         }
 
         private int Exec(string line, Encoding encoding, MemoryStream stdOut, MemoryStream stdErr) {
