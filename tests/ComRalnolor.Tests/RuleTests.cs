@@ -116,7 +116,8 @@ namespace Com.Ralnolor.Tests
             Assert.False(ComRalnolorCommon::Com.Ralnolor.Common.ServiceUtils.InstallService(typeof(ZALVELIN).Assembly.Location));
             string[] lines = log.LoggerEvents.Where(e => e.Source.Name == "Com.Ralnolor.Common.ServiceUtils")
                 .Select(e => e.RenderedMessage).ToArray();
-            Assert.Contains(lines, line => line.Contains("installutil"));
+            // The end of each output stream is logged as a null line, on its own thread.
+            Assert.Contains(lines, line => line != null && line.Contains("installutil"));
             Assert.Equal("exitCode: 1 == 0", lines.Last());
         }
     }
