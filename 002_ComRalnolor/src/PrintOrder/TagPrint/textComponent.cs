@@ -26,7 +26,7 @@ namespace Com.Ralnolor.PrintOrder.TagPrint
 
             string fontname = string.IsNullOrEmpty(s.fontName) ? "宋体" : s.fontName;
             FontFamily fontf = GetFontFamily(fontname);
-            Font font = SystemFonts.DefaultFont;
+            Font font = null;
             if (fontf == null)
             {
                 // When no family is found, a Font is still built by name, and GDI+ falls back to a
