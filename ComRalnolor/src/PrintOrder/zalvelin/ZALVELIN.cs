@@ -1,11 +1,9 @@
 using System;
-using System;
 using System.IO;
 using System.Text;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text;
 
 namespace Com.Ralnolor.PrintOrder.zalvelin {
 	/// <summary>
@@ -166,9 +164,9 @@ namespace Com.Ralnolor.PrintOrder.zalvelin {
                 Encoding encoding = GetEncoding(shellctx.GetVar(CHARSET).ToString());
                 using (MemoryStream stdOut = new MemoryStream()) {
                     using (MemoryStream stdErr = new MemoryStream()) {
-                        int i1 = Exec(cmdLine, encoding, stdOut, stdErr);
-                        if (i1 != OK) {
-                            code = i1;
+                        int lineCode = Exec(cmdLine, encoding, stdOut, stdErr);
+                        if (lineCode != OK) {
+                            code = lineCode;
                         }
                         string _stdOut = encoding.GetString(stdOut.ToArray());
                         string _stdErr = encoding.GetString(stdErr.ToArray());
@@ -216,12 +214,12 @@ namespace Com.Ralnolor.PrintOrder.zalvelin {
                         log = LOG,
                         encoding = encoding
                     };
-                    int i = shellctx.Cmds[name].Exec(ctx);
+                    int code = shellctx.Cmds[name].Exec(ctx);
                     writerStdOut.Flush();
                     writerStdErr.Flush();
                     // Set only when a command actually ran; earlier failures leave "$?" unchanged.
-                    shellctx.AddVar(STATUS_CODE, i);
-                    return i;
+                    shellctx.AddVar(STATUS_CODE, code);
+                    return code;
                 }
             }
         }
