@@ -6,8 +6,8 @@ namespace Com.Ralnolor.PrintOrder.zalvelin {
         /// <summary>
         /// 返回值大于0 继续执行
         /// </summary>
-        int Exec(ExecContext cxt);
-        string Help(ExecContext cxt);
+        int Exec(ExecContext ctx);
+        string Help(ExecContext ctx);
         /// <summary>
         /// 支持简写 [a|add]
         /// </summary>

@@ -11,7 +11,7 @@ namespace Com.Ralnolor.PrintOrder.zalvelin {
             ctx.output.Write(ZALVELIN.VERSION);
             return ZALVELIN.OK;
         }
-        public string Help(ExecContext cxt) {
+        public string Help(ExecContext ctx) {
             return "version 打印shell的版本";
         }
         public string[] GetName() {
