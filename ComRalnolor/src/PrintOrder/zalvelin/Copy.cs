@@ -57,12 +57,12 @@ namespace Com.Ralnolor.PrintOrder.zalvelin {
                     }
                     string parentDir = ShUtil.GetParentPath(srcDir);
                     string name = Path.GetFileName(srcDir);
-                    string[] files1 = Directory.GetFiles(parentDir, name, SearchOption.TopDirectoryOnly);
-                    string[] dirs = Directory.GetDirectories(parentDir, name, SearchOption.TopDirectoryOnly);
-                    List<string> tmp = new List<string>();
-                    tmp.AddRange(files1);
-                    tmp.AddRange(dirs);
-                    CopyFile(tmp.ToArray(), targetDir, overwrite, recursive, is_show, ctx.output);
+                    string[] matchedFiles = Directory.GetFiles(parentDir, name, SearchOption.TopDirectoryOnly);
+                    string[] matchedDirs = Directory.GetDirectories(parentDir, name, SearchOption.TopDirectoryOnly);
+                    List<string> sources = new List<string>();
+                    sources.AddRange(matchedFiles);
+                    sources.AddRange(matchedDirs);
+                    CopyFile(sources.ToArray(), targetDir, overwrite, recursive, is_show, ctx.output);
                 } else if(File.Exists(srcDir)) {
                     CopyFile(new string[]{srcDir}, targetDir, overwrite, recursive, is_show, ctx.output);
                 } else if(Directory.Exists(srcDir)) {
@@ -100,8 +100,7 @@ namespace Com.Ralnolor.PrintOrder.zalvelin {
         private void CopyDir(string srcDir, string targetDir, bool overwrite, bool recursive, bool is_show, TextWriter stdout) {
             string[] files = Directory.GetFiles(srcDir);
             string[] dirs = Directory.GetDirectories(srcDir);
-            ShUtil.Each(files, delegate(string file) {
-                string srcFile = file;
+            ShUtil.Each(files, delegate(string srcFile) {
                 string fileName = Path.GetFileName(srcFile);
                 string destFile = ShUtil.PathCalc(targetDir, fileName);
                 // Without -w an existing destination makes File.Copy throw, which ends the whole
@@ -112,15 +111,14 @@ namespace Com.Ralnolor.PrintOrder.zalvelin {
                 }
             });
             ShUtil.Each(dirs, delegate(string dir) {
-                string srcDir1 = dir;
-                string dirName = Path.GetFileName(srcDir1);
+                string dirName = Path.GetFileName(dir);
                 string destDir = ShUtil.PathCalc(targetDir, dirName);
                 Directory.CreateDirectory(destDir);
                 if(is_show) {
-                    stdout.Write(string.Format(format, srcDir1, destDir));
+                    stdout.Write(string.Format(format, dir, destDir));
                 }
                 if(recursive) {
-                    CopyDir(srcDir1, destDir, overwrite, recursive, is_show, stdout);
+                    CopyDir(dir, destDir, overwrite, recursive, is_show, stdout);
                 }
             });
         }
@@ -149,10 +147,10 @@ namespace Com.Ralnolor.PrintOrder.zalvelin {
             });
             ShUtil.Each(dirs, delegate(string srcDir) {
                 string dirName = Path.GetFileName(srcDir);
-                string targetDir1 = ShUtil.PathCalc(targetDir, dirName);
-                Directory.CreateDirectory(targetDir1);
+                string targetSubDir = ShUtil.PathCalc(targetDir, dirName);
+                Directory.CreateDirectory(targetSubDir);
                 if(is_show) {
-                    stdout.Write(string.Format(format, srcDir, targetDir1));
+                    stdout.Write(string.Format(format, srcDir, targetSubDir));
                 }
                 if(recursive) {
                     string[] _files = Directory.GetFiles(srcDir);
@@ -160,7 +158,7 @@ namespace Com.Ralnolor.PrintOrder.zalvelin {
                     List<string> sources = new List<string>();
                     sources.AddRange(_files);
                     sources.AddRange(_dirs);
-                    CopyFile(sources.ToArray(), targetDir1, overwrite, recursive, is_show, stdout);
+                    CopyFile(sources.ToArray(), targetSubDir, overwrite, recursive, is_show, stdout);
                 }
             });
         }
