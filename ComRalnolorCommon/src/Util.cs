@@ -251,13 +251,13 @@ namespace Com.Ralnolor.Common
                 using (var stream = response.GetResponseStream())
                 using (var output = new MemoryStream())
                 {
-                    byte[] bFile = new byte[1024];
-                    int nReadLength = 0;
+                    byte[] chunk = new byte[1024];
+                    int readLength = 0;
                     // A Read that returns 0 marks the end of the stream. Partial reads are written
                     // as they arrive.
-                    while ((nReadLength = stream.Read(bFile, 0, bFile.Length)) != 0)
+                    while ((readLength = stream.Read(chunk, 0, chunk.Length)) != 0)
                     {
-                        output.Write(bFile, 0, nReadLength);
+                        output.Write(chunk, 0, readLength);
                     }
                     bytes = output.ToArray();
                 }
@@ -350,13 +350,12 @@ namespace Com.Ralnolor.Common
         {
             char[] chars = new char[]{'0', '1', '2', '3', '4', '5', '6', '7', '8', '9', 'A', 'B', 'C', 'D', 'E', 'F'};
             StringBuilder builder = new StringBuilder();
-            foreach (byte pData in data)
+            foreach (byte value in data)
             {
-                byte bit = (byte)pData;
-                int ys = (bit >> 4) & 0x0F;
-                int yz = bit & 0x0F;
-                builder.Append(chars[ys]);
-                builder.Append(chars[yz]);
+                int high = (value >> 4) & 0x0F;
+                int low = value & 0x0F;
+                builder.Append(chars[high]);
+                builder.Append(chars[low]);
             }
             return builder.ToString();
         }
@@ -373,13 +372,13 @@ namespace Com.Ralnolor.Common
 
             // Matches a stamp such as "$1.2.3$", with exactly one digit per part. "$1.10.0$" is
             // not matched. Returns "" when there is no stamp.
-            Regex largePartern = new Regex(@"\$(\d\.\d\.\d)\$");
-            Match largeMatch = largePartern.Match(content);
-            if (!largeMatch.Success)
+            Regex stampPattern = new Regex(@"\$(\d\.\d\.\d)\$");
+            Match stampMatch = stampPattern.Match(content);
+            if (!stampMatch.Success)
             {
                 return "";
             }
-            return largeMatch.Groups[1].Value;
+            return stampMatch.Groups[1].Value;
         }
     }
 }
