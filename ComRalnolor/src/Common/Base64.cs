@@ -22,11 +22,11 @@ namespace Com.Ralnolor.Common {
                 // would come back.
                 if (!transform.CanTransformMultipleBlocks) {
                     int inputOffset = 0;
-                    int outputOffsetBlockSize = transform.InputBlockSize;
+                    int inputBlockSize = transform.InputBlockSize;
                     // Whole 3-byte blocks are encoded 4 output bytes at a time while more than one
                     // block is left. The remaining 1 to 3 bytes, or none for empty input, go to
                     // TransformFinalBlock, which adds '=' padding.
-                    while (inputBytes.Length - inputOffset > outputOffsetBlockSize) {
+                    while (inputBytes.Length - inputOffset > inputBlockSize) {
                         transform.TransformBlock(inputBytes, inputOffset, inputBytes.Length - inputOffset, outputBytes, 0);
                         inputOffset += transform.InputBlockSize;
                         ms.Write(outputBytes, 0, transform.OutputBlockSize);
@@ -50,10 +50,10 @@ namespace Com.Ralnolor.Common {
             using (MemoryStream ms = new MemoryStream((inputBytes.Length + 4 - 1) / 4 * 3)) {
                 if (!transform.CanTransformMultipleBlocks) {
                     int inputOffset = 0;
-                    int outputOffsetBlockSize = transform.InputBlockSize;
+                    int inputBlockSize = transform.InputBlockSize;
                     // The decoder takes one input byte per block and buffers characters until it
                     // has 4, so a block gives 0 or 3 bytes. Invalid Base64 throws FormatException.
-                    while (inputBytes.Length - inputOffset > outputOffsetBlockSize) {
+                    while (inputBytes.Length - inputOffset > inputBlockSize) {
                         int count = transform.TransformBlock(inputBytes, inputOffset, transform.InputBlockSize, outputBytes, 0);
                         inputOffset += transform.InputBlockSize;
                         ms.Write(outputBytes, 0, count);
