@@ -23,8 +23,8 @@ namespace Com.Ralnolor.Common {
                     Width = width,
                     Height = height,
                     RotateFlipType = RotateFlipType.RotateNoneFlipNone,
-                    BackColor = Color.FromArgb(255, 255, 255),
-                    ForeColor = Color.FromArgb(0, 0, 0),
+                    BackColor = Color.White,
+                    ForeColor = Color.Black,
                     ImageFormat = ImageFormat.Bmp,
                     LabelFont = font
                 }) {
@@ -47,8 +47,7 @@ namespace Com.Ralnolor.Common {
             // The encoder pads the symbol to the requested size; cropping to the enclosing
             // rectangle leaves only the code itself, so the final image is usually smaller than
             // width by height.
-            var copyed = BarcodeUtil.CopyBitMatrix(bitMatrix);
-            return ToBitmap(copyed);
+            return ToBitmap(CopyBitMatrix(bitMatrix));
         }
 
         /// <summary>
@@ -83,7 +82,7 @@ namespace Com.Ralnolor.Common {
             for (int x = 0; x < width; x++) {
                 for (int y = 0; y < height; y++) {
                     bitmap.SetPixel(x, y,
-                        matrix[x, y] ? ColorTranslator.FromHtml("0xFF000000") : ColorTranslator.FromHtml("0xFFFFFFFF"));
+                        matrix[x, y] ? Color.Black : Color.White);
                 }
             }
             return bitmap;
