@@ -5,7 +5,6 @@ using System.Threading;
 using Common.Logging;
 using Com.Ralnolor.Common;
 using Com.Ralnolor.PrintOrder.zalvelin;
-using Path = System.IO.Path;
 
 namespace Com.Ralnolor.TorlaRa
 {
@@ -20,9 +19,9 @@ namespace Com.Ralnolor.TorlaRa
 
         private readonly IDictionary<string, string> config;
 
-        //更新检查间隔时间
-
         private readonly byte[] lockObj = new byte[0];
+
+        //更新检查间隔时间
 
         private readonly long delay = 60000;
 
@@ -71,7 +70,7 @@ namespace Com.Ralnolor.TorlaRa
 
             string text = Util.httpGet(targetUpgradeUrl, assemblyVersion);
             LOG.InfoFormat("3.版本信息 {0} {1}", targetUpgradeUrl, text);
-            Version version = (Version)Newtonsoft.Json.JsonConvert.DeserializeObject(text, typeof(Version));
+            Version version = Newtonsoft.Json.JsonConvert.DeserializeObject<Version>(text);
 
             LOG.InfoFormat("4.判断是否需要更新");
 
@@ -81,10 +80,10 @@ namespace Com.Ralnolor.TorlaRa
                 return;
             }
 
-            string currenetAssemblyVersion = Util.GetAssemblyVersion(targetFileName);
-            if (currenetAssemblyVersion.Equals(version.CurrentVersion))
+            string currentAssemblyVersion = Util.GetAssemblyVersion(targetFileName);
+            if (currentAssemblyVersion.Equals(version.CurrentVersion))
             {
-                LOG.InfoFormat("5.没有新的版本号 {0} = {1}", currenetAssemblyVersion, version.CurrentVersion);
+                LOG.InfoFormat("5.没有新的版本号 {0} = {1}", currentAssemblyVersion, version.CurrentVersion);
                 return;
             }
 
