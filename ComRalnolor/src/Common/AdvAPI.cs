@@ -211,7 +211,7 @@ namespace Com.Ralnolor.Common {
         /// Sets the description shown in the services console. The unmanaged string and struct must
         /// stay alive until the call returns, so both are freed only in finally.
         /// </summary>
-        public static Int32 ChangeServiceConfig2Descriptiona(IntPtr hService, String description) {
+        public static Int32 ChangeServiceConfig2Description(IntPtr hService, String description) {
             SERVICE_DESCRIPTIONA sa = new SERVICE_DESCRIPTIONA();
 
 

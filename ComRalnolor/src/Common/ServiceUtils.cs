@@ -115,8 +115,8 @@ namespace Com.Ralnolor.Common {
                 if (sv_handle == IntPtr.Zero) {
                     return false;
                 }
-                var code = AdvAPI.ChangeServiceConfig2Descriptiona(sv_handle, desc);
-                LOG.Info(String.Format("ChangeServiceConfig2Descriptiona: {0} {1} {2} {3}", sv_handle.ToString(),serviceName,desc, code));
+                var code = AdvAPI.ChangeServiceConfig2Description(sv_handle, desc);
+                LOG.Info(String.Format("ChangeServiceConfig2Description: {0} {1} {2} {3}", sv_handle.ToString(),serviceName,desc, code));
 
                 return true;
             } finally {
