@@ -22,7 +22,7 @@ namespace Com.Ralnolor.PrintOrder.TagPrint
         {
             ImageStyle style = this.style as ImageStyle;
             ImageWidget widget = this.widget as ImageWidget;
-            Image i = null;
+            Image image = null;
             // GDI+ reads the image from its stream while drawing, so the stream stays open until
             // the image is drawn.
             System.IO.MemoryStream ms = null;
@@ -36,7 +36,7 @@ namespace Com.Ralnolor.PrintOrder.TagPrint
             {
                 LOG.InfoFormat("load image data: [{0}]", PROTOCOL_PREFIX_DATA);
                 ms = new System.IO.MemoryStream(widget.url.Str2byte());
-                i = Image.FromStream(ms);
+                image = Image.FromStream(ms);
             }
             else if (widget.url.StartsWith(PROTOCOL_PREFIX_HTTPS) || widget.url.StartsWith(PROTOCOL_PREFIX_HTTP))
             {
@@ -46,17 +46,17 @@ namespace Com.Ralnolor.PrintOrder.TagPrint
                 try
                 {
                     ms = new System.IO.MemoryStream(widget.url.httpGetByteArray(null));
-                    i = Image.FromStream(ms);
+                    image = Image.FromStream(ms);
                 }
                 catch (Exception e)
                 {
                     LOG.ErrorFormat("url 加载失败 [{0}]", widget.url);
                     LOG.Error(e.Message, e);
-                    i = null;
+                    image = null;
                 }
             }
             // Any other url prefix also lands here with no image.
-            if (i == null)
+            if (image == null)
             {
                 LOG.WarnFormat("图片加载失败: {0}", widget.url.Prefix());
                 return;
@@ -69,68 +69,68 @@ namespace Com.Ralnolor.PrintOrder.TagPrint
             graphics.SetClip(rect);
 
             // 从 (0,0) 开始拉取整个图片
-            RectangleF d = new RectangleF(0, 0, i.Width, i.Height);
+            RectangleF srcRect = new RectangleF(0, 0, image.Width, image.Height);
             // image_rect 指定原始坐标大小
             // A style of another type has no align and keeps the aspect ratio.
             if (style != null && style.align == 1)
             {
                 // 拉伸, 不保宽高比
-                RectangleF ds = new RectangleF(X, Y, Width, Height);
-                graphics.DrawImage(i, ds, d, GraphicsUnit.Pixel);
+                RectangleF destRect = new RectangleF(X, Y, Width, Height);
+                graphics.DrawImage(image, destRect, srcRect, GraphicsUnit.Pixel);
             }
             else if (style != null && style.align == 2)
             {
                 // 中心, 原始尺寸, 超出 box 的部分被裁掉
-                RectangleF ds = new RectangleF(X + (Width - i.Width) / 2, Y + (Height - i.Height) / 2, i.Width, i.Height);
-                graphics.DrawImage(i, ds, d, GraphicsUnit.Pixel);
+                RectangleF destRect = new RectangleF(X + (Width - image.Width) / 2, Y + (Height - image.Height) / 2, image.Width, image.Height);
+                graphics.DrawImage(image, destRect, srcRect, GraphicsUnit.Pixel);
             }
             else
             {
                 // 保持宽高比, 整体置左右居中(上下居中)
-                float widthRatio = (i.Width) / Width;
-                float heightRatio = (i.Height) / Height;
-                RectangleF ds;
+                float widthRatio = (image.Width) / Width;
+                float heightRatio = (image.Height) / Height;
+                RectangleF destRect;
                 if (widthRatio < heightRatio)
                 {
                     // An image smaller than the box on both sides is drawn at its natural size and
                     // centered, never enlarged.
                     if (heightRatio < 1)
                     {
-                        float offsetX = (Width - i.Width) / 2;
-                        float offsetY = (Height - i.Height) / 2;
-                        ds = new RectangleF(X + offsetX, Y + offsetY, i.Width, i.Height);
+                        float offsetX = (Width - image.Width) / 2;
+                        float offsetY = (Height - image.Height) / 2;
+                        destRect = new RectangleF(X + offsetX, Y + offsetY, image.Width, image.Height);
                     }
                     else
                     {
                         // For example, a 100x400 image in a 200x200 box has scale 0.5, giving 50
                         // wide drawn at offset 75.
-                        float heightScale = Height / i.Height;
-                        float scaleWidth = i.Width * heightScale;
+                        float heightScale = Height / image.Height;
+                        float scaleWidth = image.Width * heightScale;
                         float offsetX = (Width - scaleWidth) / 2;
-                        ds = new RectangleF(X + offsetX, Y, scaleWidth, Height);
+                        destRect = new RectangleF(X + offsetX, Y, scaleWidth, Height);
                     }
                 }
                 else
                 {
                     if (widthRatio < 1)
                     {
-                        float offsetX = (Width - i.Width) / 2;
-                        float offsetY = (Height - i.Height) / 2;
-                        ds = new RectangleF(X + offsetX, Y + offsetY, i.Width, i.Height);
+                        float offsetX = (Width - image.Width) / 2;
+                        float offsetY = (Height - image.Height) / 2;
+                        destRect = new RectangleF(X + offsetX, Y + offsetY, image.Width, image.Height);
                     }
                     else
                     {
                         // For example, a 400x100 image in a 200x200 box has scale 0.5, giving 50
                         // high at vertical offset 75.
-                        float widthScale = Width / i.Width;
-                        float scaleHeight = i.Height * widthScale;
+                        float widthScale = Width / image.Width;
+                        float scaleHeight = image.Height * widthScale;
                         float offsetY = (Height - scaleHeight) / 2;
-                        ds = new RectangleF(X, Y + offsetY, Width, scaleHeight);
+                        destRect = new RectangleF(X, Y + offsetY, Width, scaleHeight);
                     }
                 }
-                graphics.DrawImage(i, ds, d, GraphicsUnit.Pixel);
+                graphics.DrawImage(image, destRect, srcRect, GraphicsUnit.Pixel);
             }
-            i.Dispose();
+            image.Dispose();
             ms.Dispose();
         }
 
