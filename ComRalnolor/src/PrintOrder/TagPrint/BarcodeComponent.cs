@@ -7,7 +7,7 @@ namespace Com.Ralnolor.PrintOrder.TagPrint {
      * <summary>
      * 处理条码控件
      * </summary>
-     * <verion>1.0</verion>
+     * <version>1.0</version>
      * <date>2019-04-02</date>
      */
     public class BarcodeComponent : Component {

@@ -5,7 +5,7 @@ namespace Com.Ralnolor.PrintOrder.TagPrint {
      * <summary>
      * 打印纸张
      * </summary>
-     * <verion>1.0</verion>
+     * <version>1.0</version>
      * <date>2019-03-31</date>
      */
     public class Paper {
@@ -29,7 +29,7 @@ namespace Com.Ralnolor.PrintOrder.TagPrint {
      * <summary>
      * 打印标签的控件
      * </summary>
-     * <verion>1.0</verion>
+     * <version>1.0</version>
      * <date>2019-03-31</date>
      */
     public class Widget {
@@ -46,7 +46,7 @@ namespace Com.Ralnolor.PrintOrder.TagPrint {
      * <summary>
      * 文本控件
      * </summary>
-     * <verion>1.0</verion>
+     * <version>1.0</version>
      * <date>2019-03-31</date>
      */
     public class TextWidget : Widget {
@@ -60,7 +60,7 @@ namespace Com.Ralnolor.PrintOrder.TagPrint {
      * <summary>
      * 控件的样式
      * </summary>
-     * <verion>1.0</verion>
+     * <version>1.0</version>
      * <date>2019-03-31</date>
      */
     public class Style {
@@ -92,7 +92,7 @@ namespace Com.Ralnolor.PrintOrder.TagPrint {
      * <summary>
      * 文本控件的样式
      * </summary>
-     * <verion>1.0</verion>
+     * <version>1.0</version>
      * <date>2019-03-31</date>
      */
     public class TextStyle : Style {
@@ -126,7 +126,7 @@ namespace Com.Ralnolor.PrintOrder.TagPrint {
      * <summary>
      * 条码
      * </summary>
-     * <verion>1.0</verion>
+     * <version>1.0</version>
      * <date>2019-03-31</date>
      */
     public class BarcodeWidget : Widget {
@@ -140,7 +140,7 @@ namespace Com.Ralnolor.PrintOrder.TagPrint {
      * <summary>
      * 画布
      * </summary>
-     * <verion>1.0</verion>
+     * <version>1.0</version>
      * <date>2019-03-31</date>
      */
     public class Tag {
@@ -150,7 +150,7 @@ namespace Com.Ralnolor.PrintOrder.TagPrint {
        public List<Widget> widgets; 
     }
     /**
-     * <verion>1.0</verion>
+     * <version>1.0</version>
      * <date>2019-03-31</date>
      */
     public class PrintMsg {

@@ -7,7 +7,7 @@ namespace Com.Ralnolor.PrintOrder.TagPrint {
      * <summary>
      * 标带
      * </summary>
-     * <verion>1.0</verion>
+     * <version>1.0</version>
      * <date>2019-04-01</date>
      */
     public class TagComponent : Component {
