@@ -11,10 +11,6 @@ namespace Com.Ralnolor.PrintOrder.TagPrint {
      * <date>2019-04-01</date>
      */
     public class TagComponent : Component {
-        /// <summary>
-        /// One label. Each widget is drawn by a new component that shares this tag's offset, DPI,
-        /// fonts and Graphics.
-        /// </summary>
         private static readonly global::Common.Logging.ILog LOG = global::Common.Logging.LogManager.GetLogger("tc");
         /* 打印标带的内容 */
         private Tag tag;
@@ -24,6 +20,10 @@ namespace Com.Ralnolor.PrintOrder.TagPrint {
             }
         }
         /* 绘制标带 */
+        /// <summary>
+        /// Each widget is drawn by a new component that shares this tag's offset, DPI, fonts and
+        /// Graphics.
+        /// </summary>
         public override void Paint() {
             if(this.tag != null && Com.Ralnolor.Common.Util.isNotEmpty(tag.widgets)) {
                 tag.widgets.ForEach(delegate(Widget o) {
